@@ -35,7 +35,7 @@ namespace BingBongCommunication
             lines = newLines;
 
             // Otherwise the previous page is kept, clamped in case the new list has fewer pages.
-            page = PluginConfig.Reopen.Value == BingBongReopenMode.TopOfTheWheelList ? 0
+            page = PluginConfig.Reopen.Value == ReopenPage.FirstPage ? 0
                 : Mathf.Clamp(page, 0, PageCount - 1);
             hovered = -1;
             root.SetActive(true);
