@@ -72,7 +72,7 @@ namespace BingBongCommunication
         }
 
         // Refreshes the hovered line from the mouse position: outside a dead
-        // zone, the interactable slice whose direction is closest to the cursor's.
+        // zone, the slice whose direction is closest to the cursor's, when it holds a line.
         internal void UpdateHover()
         {
             if (root == null)
@@ -92,18 +92,18 @@ namespace BingBongCommunication
                 float best = float.MaxValue;
                 for (int i = 0; i < slices.Length; i++)
                 {
-                    // Slices past the last line are disabled in Refresh, so they can never be
-                    // hovered.
-                    if (!slices[i].button.interactable)
-                    {
-                        continue; // past the end of the current page
-                    }
                     float error = Vector2.Angle(mouse - center, Direction(slices[i]));
                     if (error < best)
                     {
                         best = error;
                         slice = i;
                     }
+                }
+                // Slices past the last line are disabled in Refresh, so they can never be
+                // hovered.
+                if (!slices[slice].button.interactable)
+                {
+                    slice = -1; // past the end of the current page
                 }
             }
 
