@@ -14,8 +14,7 @@ public class SummonTests : PluginTest
         Do("press T");
 
         Assert.Equal("BingBong_Prop Variant(Clone)", Held.gameObject.name);
-        Transform arm = Character.localCharacter.GetBodypart(BodypartType.Arm_R).transform;
-        Assert.Equal("(0.00, 0.00, 0.60)", (Held.transform.position - arm.position).ToString());
+        Assert.Contains("hands: BingBong_Prop Variant(Clone) at (0.00, 0.00, 0.60) from the right arm", Host.Screen());
         Assert.NotNull(Held.instanceData);
         Assert.True(GUIManager.instance.wheelActive);
         string screen = Host.Screen();
@@ -78,8 +77,7 @@ public class SummonTests : PluginTest
         Load();
         Do("wall " + distance, "press T");
 
-        Transform arm = Character.localCharacter.GetBodypart(BodypartType.Arm_R).transform;
-        Assert.Equal(offset, (Held.transform.position - arm.position).ToString());
+        Assert.Contains($"at {offset} from the right arm", Host.Screen());
     }
 
     [Theory]
