@@ -15,7 +15,7 @@ namespace BingBongCommunication
                 {
                     // A configured prefab counts only if it has an Item and an ask action;
                     // otherwise the built-in name is tried.
-                    prefab = Load(PluginConfig.PrefabName.Value) ?? Load("BingBong");
+                    prefab = Load(PluginConfig.PrefabName.Value) ?? Load(FallbackName);
                     // A missing prefab is not cached, so each later access searches and logs the
                     // error again.
                     if (prefab == null)
