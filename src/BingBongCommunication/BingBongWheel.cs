@@ -272,7 +272,7 @@ namespace BingBongCommunication
             rect.anchorMax = new Vector2(0.5f, 0.5f);
             rect.pivot = new Vector2(0.5f, 0.5f);
             rect.anchoredPosition = Vector2.zero;
-            rect.sizeDelta = new Vector2(120f, DeadZone);
+            rect.sizeDelta = new Vector2(120f, 40f);
 
             go.AddComponent<CanvasGroup>().ignoreParentGroups = true; // stays bright on the dimmed arrow
             var text = go.AddComponent<TextMeshProUGUI>();
