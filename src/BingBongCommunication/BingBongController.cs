@@ -303,7 +303,7 @@ namespace BingBongCommunication
             }
         }
 
-        // CharacterItems.EquipSlotRpc is about to run. Returns false to swallow it.
+        // CharacterItems.EquipSlot is about to run. Returns false to swallow it.
         internal bool OnEquipSlot(CharacterItems items)
         {
             Character character = items.character;
@@ -323,7 +323,7 @@ namespace BingBongCommunication
             return !character.input.unselectSlotWasPressed;
         }
 
-        // CharacterItems.HandleDropping: intercept the drop while Bing Bong is
+        // CharacterItems.DoDropping: intercept the drop while Bing Bong is
         // held, treating it like a tap so no charge ever builds up.
         // Returns false to swallow the drop entirely.
         internal bool HandleDropping(CharacterItems items)
