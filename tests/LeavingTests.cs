@@ -3,7 +3,7 @@ using BingBongCommunication;
 using UnityEngine;
 using Xunit;
 
-// Job 5: the companion leaving the hands.
+// The companion leaving the hands.
 public class LeavingTests : PluginTest
 {
     private static int Companions => Engine.All<Item>().Count(i => i.gameObject.name.EndsWith("(Clone)"));

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// Job 7: the settings that change behaviour.
+// The settings that change behaviour.
 public class SettingsTests : PluginTest
 {
     [Theory]

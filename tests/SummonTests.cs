@@ -4,7 +4,7 @@ using BingBongCommunication;
 using UnityEngine;
 using Xunit;
 
-// Job 2: summoning the companion and opening the wheel.
+// Summoning the companion and opening the wheel.
 public class SummonTests : PluginTest
 {
     [Fact]

@@ -4,7 +4,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Job 6: the mod's messages.
+// The mod's messages.
 public class ToastTests : PluginTest
 {
     private static TextMeshProUGUI Toast => Engine.All<TextMeshProUGUI>().Single(t => t.transform.parent.gameObject.name == "BingBongCommunicationToast");

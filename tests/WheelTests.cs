@@ -1,7 +1,7 @@
 using BingBongCommunication;
 using Xunit;
 
-// Jobs 3 and 4: paging the wheel and saying the hovered line.
+// Paging the wheel and saying the hovered line.
 public class WheelTests : PluginTest
 {
     private static void Shows(params string[] texts) => System.Array.ForEach(texts, t => Assert.Contains(t + "\n", Host.Screen()));
